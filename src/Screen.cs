@@ -1,0 +1,63 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Flow
+{
+	public class Screen : UserControl
+	{
+		/// <summary>
+		/// A run of text drawn with one brush. endl ends the line after it.
+		/// </summary>
+		protected struct Segment {
+			public String str;
+			public SizeF size;
+			public Brush brush;
+			public bool endl;
+		}
+
+		protected ArrayList segs;
+		protected Size caretsize;
+		protected int charcount, linecount;
+
+		public Screen() {
+			TabStop=false;
+			AutoScroll=true;
+			ResizeRedraw=true;
+			BackColor=Color.Black;
+			ForeColor=Color.White;
+			Font=new Font(FontFamily.GenericMonospace, 12);
+			segs=new ArrayList();
+			charcount=linecount=0;
+		}
+
+		public void Clear() {
+			segs.Clear();
+			charcount=linecount=0;
+			Invalidate();
+		}
+
+		protected override void OnPaint(PaintEventArgs e) {
+			base.OnPaint (e);
+			Graphics gr=e.Graphics;
+			float x=AutoScrollPosition.X;
+			// Text is anchored to the bottom. When the content is shorter than the control,
+			// drawing starts lower so the last line sits at the bottom edge.
+			float y=Math.Max(0, Height-AutoScrollMinSize.Height)+AutoScrollPosition.Y;
+			if (HScroll) y-=SystemInformation.HorizontalScrollBarHeight;
+			float h=0;
+			Segment seg;
+			int i;
+			for (i=0; i<segs.Count; i++) {
+				seg=(Segment) segs[i];
+				gr.DrawString(seg.str, Font, seg.brush, x, y);
+				h=Math.Max(h, seg.size.Height);
+				if (seg.endl) {
+					x=AutoScrollPosition.X;
+					y+=h;
+				} else x+=seg.size.Width;
+			}
+		}
+	}
+}
