@@ -87,7 +87,6 @@ namespace Flow
 		{
 			if(FlowMain.Clipboard != null)
 			{
-				FlowMain.Clipboard.Remove();
 				ArrowGroup a = group;
 				while(a.ToInsert == null) a = a.Group;
 				a.ToInsert((FlowStatement)FlowMain.Clipboard.Clone());

@@ -38,6 +38,37 @@ namespace Flow
 			Invalidate();
 		}
 
+		/// <summary>
+		/// Appends the value of expr as text, ending the line after it when endl is true, and
+		/// scrolls to the bottom. The value is read first, so an undefined variable changes nothing.
+		/// </summary>
+		public void Output(Expression expr, bool endl, Brush brush) {
+			Segment seg;
+			seg.str=StringConcat.Text(expr);
+			seg.brush=brush;
+			seg.endl=endl;
+			Graphics gr=CreateGraphics();
+			// Trailing spaces count, so a prompt such as "x: " keeps its gap before the next text.
+			seg.size=gr.MeasureString(seg.str, Font, PointF.Empty, new StringFormat(StringFormatFlags.MeasureTrailingSpaces));
+			gr.Dispose();
+			segs.Add(seg);
+			// Same layout as OnPaint: lines advance by the tallest segment so far.
+			float x=0, w=0, y=0, h=0;
+			foreach (Segment s in segs) {
+				h=Math.Max(h, s.size.Height);
+				x+=s.size.Width;
+				w=Math.Max(w, x);
+				if (s.endl) {
+					x=0;
+					y+=h;
+				}
+			}
+			if (!endl) y+=h;
+			AutoScrollMinSize=new Size((int)Math.Ceiling(w), (int)Math.Ceiling(y));
+			AutoScrollPosition=new Point(0, AutoScrollMinSize.Height);
+			Invalidate();
+		}
+
 		protected override void OnPaint(PaintEventArgs e) {
 			base.OnPaint (e);
 			Graphics gr=e.Graphics;
