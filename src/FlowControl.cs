@@ -87,6 +87,14 @@ namespace Flow
 			highlight = false;
 			Invalidate();
 		}
+		/// <summary>
+		/// A click on a control focuses it, whichever button, so that the menus act on it.
+		/// </summary>
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			base.OnMouseDown(e);
+			Focus();
+		}
 		protected override void OnGotFocus(EventArgs e)
 		{
 			base.OnGotFocus(e);
