@@ -32,10 +32,12 @@ namespace Flow
 		}
 
 		/// <summary>
-		/// Undoes the join: the members leave the group and are no longer heard.
+		/// Undoes the join: the members leave the group, no longer show its highlight or focus,
+		/// and are no longer heard.
 		/// </summary>
 		public void Dispose()
 		{
+			ShowHighlight = ShowFocus = false;
 			foreach (ArrowCtrl m in members)
 			{
 				if (m.Group == this) m.Group = null;

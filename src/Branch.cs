@@ -124,7 +124,7 @@ namespace Flow
 
             // The yes arm runs down the center; the no arm's line runs right of whatever the test
             // and yes arm take up.
-            Center = Math.Max(test.Center, yesbody.Center);
+            Center = Math.Max(test.Center, yesbody.Center) + FlowMain.Half;
             int nocenter = Center + Math.Max(test.Width - test.Center, yesbody.Width - yesbody.Center)
                 + FlowMain.Space + FlowMain.Half + (nobody == null ? 0 : nobody.Center);
             Width = nocenter + (nobody == null ? FlowMain.Pad + 1 : nobody.Width - nobody.Center) + FlowMain.Half;

@@ -201,6 +201,10 @@ namespace Flow {
 			}
 		}
 		protected override void OnPaint(PaintEventArgs e) {
+			// Under Mono a row removed from its list can still be sent a paint.
+			if (Parent == null) {
+				return;
+			}
 			Graphics g = e.Graphics;
 			int w = ((VarList)Parent).XWidth;
 			Rectangle rect = new Rectangle(FlowMain.Pad, FlowMain.Pad, w, Height - 2 * FlowMain.Pad);
