@@ -29,7 +29,12 @@ namespace Flow.Tests
 
 		public T Field<T>(string name)
 		{
-			return (T)typeof(FlowMain).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form);
+			return Get<T>(Form, name);
+		}
+
+		public static T Get<T>(object o, string field)
+		{
+			return (T)o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 		}
 
 		public FlowSequence Main { get { return Field<FlowSequence>("main"); } }
