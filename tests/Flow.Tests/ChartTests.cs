@@ -143,6 +143,8 @@ namespace Flow.Tests
 					((Control)a).Focus();
 					ui.Menu("MenuInsertClick");
 					Assert.Equal(++commands, All<CommandStatement>(ui.Main).Count);
+					// Focus went to the new command: no arrow still shows it.
+					Assert.DoesNotContain(All<ArrowCtrl>(ui.Main), x => x.ShowFocus);
 				}
 				AssertJoined(ui);
 				foreach (CommandStatement cs in All<CommandStatement>(ui.Main))
@@ -155,6 +157,20 @@ namespace Flow.Tests
 				((Control)ui.Main.Controls[0].Controls[1]).Focus();
 				ui.Menu("MenuInsertClick");
 				Assert.Single(All<CommandStatement>(ui.Main));
+			}
+		}
+
+		[Fact]
+		public void ArrowMenuInsertsAtTheArrowClicked()
+		{
+			using (Ui ui = new Ui())
+			{
+				// The Stop cap's entrance arrow, pressed with the right button for its menu.
+				Arrow arrow = (Arrow)ui.Main.Controls[2].Controls[0];
+				Ui.Call(arrow, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, 2, 2, 0));
+				ui.Menu("MenuInsertClick");
+				Assert.Equal(2, ui.Main.Count);
+				Assert.Same(ui.Main.Controls[2], ui.Focused.Parent);
 			}
 		}
 
