@@ -197,10 +197,19 @@ namespace Flow
 
 		//---------------------------------------------------------------------
 
+		/// <summary>
+		/// Mono's toolbar takes the focus when clicked; this one leaves it where it was, as on
+		/// Windows, so that its buttons act on the focused control.
+		/// </summary>
+		private class FocuslessToolBar : ToolBar
+		{
+			public FocuslessToolBar() { SetStyle(ControlStyles.Selectable, false); }
+		}
+
 		private void CreateToolBar()
 		{
 			// Create the toolbar itself
-			tbEnv = new ToolBar();
+			tbEnv = new FocuslessToolBar();
 			tbEnv.Parent = this;
 			tbEnv.ImageList = new ImageList();
 			tbEnv.ImageList.Images.AddStrip(new Bitmap(GetType(), "Toolbar.bmp"));

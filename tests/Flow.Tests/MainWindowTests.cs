@@ -21,7 +21,10 @@ namespace Flow.Tests
 				Assert.Equal("Variables", env.Title);
 				Assert.Same(ui.Vars, env.Contents);
 				Assert.Equal(5, ui.Form.Menu.MenuItems.Count);
-				Assert.Equal(13, ui.Field<ToolBar>("tbEnv").Buttons.Count);
+				ToolBar toolbar = ui.Field<ToolBar>("tbEnv");
+				Assert.Equal(13, toolbar.Buttons.Count);
+				// A click on the toolbar leaves the focus on the control its buttons act on.
+				Assert.False(toolbar.CanSelect);
 				Assert.Equal("Flow - *New*", ui.Form.Text);
 			}
 		}
