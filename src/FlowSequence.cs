@@ -287,6 +287,14 @@ namespace Flow
         {
             base.OnGotFocus(e);
         }
+        /// <summary>
+        /// Focusing the sequence starts it at its first statement, as on its first entry, and
+        /// not at the statement focused in it last (which Mono keeps as the ActiveControl).
+        /// </summary>
+        public new bool Focus()
+        {
+            return SelectNextControl(null, true, true, true, false) || base.Focus();
+        }
 
         public override FlowBase Clone() { return new FlowSequence(this, env); }
 

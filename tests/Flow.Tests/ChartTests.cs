@@ -63,13 +63,21 @@ namespace Flow.Tests
 				Command c3 = RunTests.After(ui, c2, null);
 				PreLoop pre = new PreLoop();
 				Make(ui, c2, pre, "i < 3");
-				Arm(pre, "body").Statement = new Assignment(i, RunTests.Parse(ui, "i + 1"));
+				// The body prints i, then a one-way branch whose arm prints "," and adds 1: each
+				// pass starts the body and the arm at their first statements.
+				Arm(pre, "body").Statement = new Output(RunTests.List(ui, "i"), false);
+				Branch b = new Branch(true);
+				Make(ui, RunTests.After(ui, Arm(pre, "body"), null), b, "i >= 0");
+				Arm(b, "yesbody").Statement = new Output(RunTests.List(ui, "\",\""), false);
+				RunTests.After(ui, Arm(b, "yesbody"), new Assignment(i, RunTests.Parse(ui, "i + 1")));
 				PostLoop post = new PostLoop();
 				Make(ui, c3, post, "i < 0");
-				Arm(post, "body").Statement = new Assignment(i, RunTests.Parse(ui, "i + 10"));
+				Arm(post, "body").Statement = new Output(RunTests.List(ui, "\"p\""), false);
+				RunTests.After(ui, Arm(post, "body"), new Assignment(i, RunTests.Parse(ui, "i + 10")));
 
 				Run(ui);
 				// The pre-test loop stops at 3; the post-test loop's body runs once anyway.
+				Assert.Equal("0,1,2,p", RunTests.Console(ui));
 				Assert.Equal(13, i.DoubleVal);
 			}
 		}
