@@ -378,6 +378,7 @@ namespace Flow
 			{
 				menVarWin,
 				menIOWin,
+				menToolbar,
 				new MenuItem("-"),
 				menFSmaller,
 				menFLarger

@@ -25,6 +25,21 @@ namespace Flow.Tests
 				Assert.Equal(13, toolbar.Buttons.Count);
 				// A click on the toolbar leaves the focus on the control its buttons act on.
 				Assert.False(toolbar.CanSelect);
+				// View > Toolbar hides the toolbar, the chart and the variables move up into its
+				// place, and a second choice brings it back; the check mark follows.
+				MenuItem view = ui.Form.Menu.MenuItems[3], item = view.MenuItems[2];
+				Assert.Equal(Shortcut.CtrlShiftT, item.Shortcut);
+				Control flow = ui.Field<Control>("pnlFlow");
+				foreach (bool shown in new[] { false, true })
+				{
+					item.PerformClick();
+					Application.DoEvents();
+					Ui.Call(view, "OnPopup", System.EventArgs.Empty);
+					Assert.Equal(shown, item.Checked);
+					Assert.Equal(shown, toolbar.Parent != null);
+					Assert.Equal(shown ? toolbar.Bottom : 0, flow.Top);
+					Assert.Equal(flow.Top, env.Top);
+				}
 				Assert.Equal("Flow - *New*", ui.Form.Text);
 			}
 		}
