@@ -196,8 +196,10 @@ namespace Flow
                     Front.Attach(Back, FrontInsertion());
                 else if ((Front != null) && (Back == null))
                     Front.Attach(stopcap.Entrance, FrontInsertion());
+                else if (Back != null)
+                    startcap.Exit.Attach(Back, BackInsertion());
                 else
-                    startcap.Exit.Attach(stopcap.Entrance, FrontInsertion());
+                    startcap.Exit.Attach(stopcap.Entrance, MidInsertion(startcap));
             }
             ResumeLayout();
         }

@@ -169,6 +169,22 @@ namespace Flow.Tests
 		}
 
 		[Fact]
+		public void EmptySequenceJoinsItsEndsForInsertion()
+		{
+			// With no outside arrows, the start cap's exit inserts before the stop cap.
+			FlowSequence seq = new FlowSequence(null, null, null, true);
+			((ArrowCtrl)seq.Controls[0].Controls[1]).Insert();
+			Assert.Equal(1, seq.Count);
+			Assert.IsType<CommandStatement>(seq.Controls[1]);
+			// With only an outside back arrow, that arrow is joined to the start cap and inserts.
+			ArrowGroup back = new ArrowGroup();
+			seq = new FlowSequence(null, back, null, true);
+			back.Insert();
+			Assert.Equal(1, seq.Count);
+			Assert.IsType<CommandStatement>(seq.Controls[1]);
+		}
+
+		[Fact]
 		public void ArrowMenuInsertsAtTheArrowClicked()
 		{
 			using (Ui ui = new Ui())
