@@ -114,9 +114,9 @@ namespace Flow {
 		public void MoveToIndex(int i) {
 			if (Parent != null) {
 				Parent.Controls.SetChildIndex(this, i);
-				// The panel is placed first and the splitter second at the same index, which puts
-				// the splitter just in front of the panel.
-				Parent.Controls.SetChildIndex(spl, i);
+				// The panel is placed first and the splitter second, just in front of the panel:
+				// at the same index, or one lower when it comes from below the panel.
+				Parent.Controls.SetChildIndex(spl, Parent.Controls.GetChildIndex(spl) < i ? i - 1 : i);
 			}
 		}
 

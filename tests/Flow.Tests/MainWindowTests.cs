@@ -43,5 +43,20 @@ namespace Flow.Tests
 				Assert.Equal("Flow - *New*", ui.Form.Text);
 			}
 		}
+
+		[Fact]
+		public void MovedPanelKeepsItsSplitterJustInFront()
+		{
+			using (Ui ui = new Ui())
+			{
+				WindowPanel env = ui.Field<WindowPanel>("pnlEnv");
+				Control.ControlCollection controls = ui.Form.Controls;
+				foreach (int i in new[] { controls.Count - 1, 0 })
+				{
+					env.MoveToIndex(i);
+					Assert.Equal(controls.GetChildIndex(env) - 1, controls.GetChildIndex(Ui.Get<Splitter>(env, "spl")));
+				}
+			}
+		}
 	}
 }
