@@ -183,6 +183,11 @@ namespace Flow {
 		/// errors.
 		/// </summary>
 		protected void OnTextBoxValidate(object sender, CancelEventArgs e) {
+			// Under Mono a row removed from its list is still validated as the focus leaves it;
+			// with no list there is nothing to check its boxes against.
+			if (Parent == null) {
+				return;
+			}
 			if (sender == tbName) {
 				if (!CheckName()) {
 					e.Cancel = true;

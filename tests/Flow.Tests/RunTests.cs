@@ -196,7 +196,8 @@ namespace Flow.Tests
 				After(ui, c1, null).Transform(new PreLoop());
 				Test test = (Test)ui.Focused;
 				test.TestExpr = (BoolExpr)Parse(ui, "n < 3");
-				ui.Vars.Controls[0].Focus();
+				// A click on the row puts the focus in its name box.
+				Ui.Get<TextBox>(ui.Vars.Controls[0], "tbName").Focus();
 				Assert.Same(n, ui.Vars.GetFocusedVariable());
 				Ui.Modal(() => ui.Menu("MenuRemoveVariableClick"), f => f.DialogResult = DialogResult.OK);
 				Assert.Null(c1.Statement);
