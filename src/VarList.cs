@@ -135,10 +135,10 @@ namespace Flow {
 			AutoScrollMinSize = new Size(0, AutoScrollMinSize.Height - vi.Height);
 			this.Controls.Remove(vi);
 			env.Remove(var.Name);
-			int y = 0;
+			int y = AutoScrollPosition.Y;
 			for (int i = 0; i < this.Controls.Count; i++) {
 				VarItem c = (VarItem)this.Controls[i];
-				// Restacks from 0 without using the scroll offset.
+				// Restacks from the scrolled top, as Reposition does.
 				c.Top = y;
 				y += c.Height;
 			}
@@ -162,7 +162,7 @@ namespace Flow {
 			XWidth = (int)s.Width;
 			g.Dispose();
 			base.OnFontChanged(e);
-			int y = 0;
+			int y = AutoScrollPosition.Y;
 			for (int i = 0; i < Controls.Count; i++) {
 				VarItem vi = (VarItem)Controls[i];
 				vi.Top = y;

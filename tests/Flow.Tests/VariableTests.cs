@@ -99,6 +99,28 @@ namespace Flow.Tests
 		}
 
 		[Fact]
+		public void RemovingAVariableWhileScrolledKeepsTheRowsInPlace()
+		{
+			using (Ui ui = new Ui())
+			{
+				for (int i = 0; i < 40; i++) ui.AddVariable(new DoubleVar("v" + i));
+				ui.Vars.AutoScrollPosition = new System.Drawing.Point(0, 10000);
+				Application.DoEvents();
+				ui.Vars.Remove(ui.Env["v0"]);
+				Application.DoEvents();
+				// The rows still run on from the scrolled top, and the first one can be reached.
+				int top = ui.Vars.AutoScrollPosition.Y;
+				foreach (Control row in ui.Vars.Controls)
+				{
+					Assert.Equal(top, row.Top);
+					top = row.Bottom;
+				}
+				ui.Vars.AutoScrollPosition = new System.Drawing.Point(0, 0);
+				Assert.Equal(0, ui.Vars.Controls[0].Top);
+			}
+		}
+
+		[Fact]
 		public void NameBoxRenamesVariable()
 		{
 			using (Ui ui = new Ui())
