@@ -22,7 +22,13 @@ namespace Flow {
 			}
 			// Rebuilds every row from the new environment, in its stored order.
 			set {
+				// The old rows are detached all at once, then released.
+				Control[] rows = new Control[Controls.Count];
+				Controls.CopyTo(rows, 0);
 				Controls.Clear();
+				foreach (Control row in rows) {
+					row.Dispose();
+				}
 				TabStop = false;
 				AutoScrollMinSize = new Size(0, 0);
 				env = value;
@@ -134,6 +140,7 @@ namespace Flow {
 			SuspendLayout();
 			AutoScrollMinSize = new Size(0, AutoScrollMinSize.Height - vi.Height);
 			this.Controls.Remove(vi);
+			vi.Dispose();
 			env.Remove(var.Name);
 			int y = AutoScrollPosition.Y;
 			for (int i = 0; i < this.Controls.Count; i++) {
