@@ -321,6 +321,7 @@ namespace Flow
 			}
 
 			grfx.DrawLines (pen, pts);
+			pen.Dispose ();
 			if (point)
 			{
 				Brush brush = new SolidBrush (line);
@@ -355,6 +356,7 @@ namespace Flow
 				// Stays null for Direction.None, in which case no head is drawn.
 				if (pg != null)
 					grfx.FillPolygon (brush, pg);
+				brush.Dispose ();
 			}
 		}
 		#endregion

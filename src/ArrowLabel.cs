@@ -148,6 +148,8 @@ namespace Flow
 			// The layout box is one pixel larger than the control, so a size rounded down from the
 			// measurement does not cut the text off.
 			grfx.DrawString(Text, Font, brush, new Rectangle(0, 0, Width+1, Height+1), format);
+			brush.Dispose();
+			format.Dispose();
 		}
 		#endregion
 

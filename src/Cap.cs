@@ -102,6 +102,7 @@ namespace Flow
 			grfx.FillEllipse(ib, ec);
 			grfx.DrawEllipse(lp, ec);
 			grfx.DrawString(Text, Font, tb, ec, sf);
+			lp.Dispose(); tb.Dispose(); ib.Dispose(); sf.Dispose();
 		}
 	}
 }

@@ -50,6 +50,8 @@ namespace Flow
 			// The two diagonals are inset by one pixel so they stay inside the outline.
 			g.DrawLine (p, 1, 1, Width-2, Height-2);
 			g.DrawLine (p, 1, Height-2, Width-2, 1);
+			p.Dispose ();
+			b.Dispose ();
 			}
 		} // End of class CloseBox
 } // End of namespace Flow

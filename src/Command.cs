@@ -301,6 +301,7 @@ namespace Flow
 			// rounding down in CalculateSize does not force an early wrap.
 			Rectangle tr = new Rectangle((Width - textwidth)/2, (Height - textheight)/2, textwidth + 1, textheight + 1);
 			grfx.DrawString(Text, Font, tb, tr, sf);
+			lp.Dispose(); tb.Dispose(); ib.Dispose(); sf.Dispose();
 		}
 
 		/// <summary>

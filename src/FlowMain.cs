@@ -647,6 +647,7 @@ namespace Flow
 				// encoded.
 				xout.WriteBase64(m.GetBuffer(), 0, (int)m.Length);
 				xout.WriteEndElement();
+				m.Dispose(); g.Dispose(); bmp.Dispose();
 			}
 
 			// Close
@@ -690,6 +691,7 @@ namespace Flow
 			g.FillRectangle(Brushes.White, 0, 0, main.Width, main.Height);
 			main.DrawImage(g);
 			bmp.Save(SFD.FileName, fmt[SFD.FilterIndex-1]);
+			g.Dispose(); bmp.Dispose();
 		}
 
 		private void MenuExitClick(object sender, EventArgs e)

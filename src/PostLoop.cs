@@ -252,6 +252,7 @@ namespace Flow
 
 			mark.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
 			g.DrawRectangle(mark, 0, 0, Width - 1, Height - 1);
+			mark.Dispose();
 		}
 
 		/// <summary>

@@ -150,14 +150,19 @@ namespace Flow
 				new Point(Width/2, 0), new Point(Width - 1, Height/2),
 				new Point(Width/2, Height - 1), new Point(0, Height/2)};
 
-			grfx.FillPolygon(new SolidBrush(inner), pts);
-			grfx.DrawPolygon(new Pen(line), pts);
+			Pen lp = new Pen(line);
+			Brush tb = new SolidBrush(text);
+			Brush ib = new SolidBrush(inner);
+
+			grfx.FillPolygon(ib, pts);
+			grfx.DrawPolygon(lp, pts);
 
 			StringFormat sf = new StringFormat();
 			sf.Alignment = sf.LineAlignment = StringAlignment.Center;
 
 			Rectangle tr = new Rectangle((Width - textwidth)/2, (Height - textheight)/2, textwidth + 1, textheight + 1);
-			grfx.DrawString(Text, Font, new SolidBrush(text), tr, sf);
+			grfx.DrawString(Text, Font, tb, tr, sf);
+			lp.Dispose(); tb.Dispose(); ib.Dispose(); sf.Dispose();
 		}
 
 		/// <summary>

@@ -42,6 +42,7 @@ namespace Flow
 			// 2*6 = 32.
 			titlemargin = (int) (0.3 * (sizef.Height + 0.5));
 			Height = (int)(sizef.Height + 0.5) + 2 * titlemargin;
+			g.Dispose ();
 
 			// The close box is a third of the bar's height, sits a third down and leaves a third
 			// as a gap on the right. With Height 32 it is 10 square, at Top 10 and Left Width-21.
@@ -56,15 +57,17 @@ namespace Flow
 		Graphics g = e.Graphics;
 		StringFormat sf = new StringFormat();
 		sf.LineAlignment = StringAlignment.Center;
-		g.FillRectangle(new SolidBrush(BackColor), 0, 0, Width, Height);
+		Brush back = new SolidBrush(BackColor), fore = new SolidBrush(ForeColor);
+		g.FillRectangle(back, 0, 0, Width, Height);
 		ControlPaint.DrawBorder3D(g, 0, 0, Width, Height,
 		Border3DStyle.Etched, Border3DSide.Bottom);
 		ControlPaint.DrawBorder3D(g, 0, 0, Width, Height,
 		Border3DStyle.Etched, Border3DSide.Left | Border3DSide.Top | Border3DSide.Right);
 
 		// The text area is Width-Height wide, so the title stops short of the close box.
-		g.DrawString(title, Font, new SolidBrush(ForeColor),
+		g.DrawString(title, Font, fore,
 		 new Rectangle(titlemargin, 0, Width - Height, Height), sf);
+		back.Dispose(); fore.Dispose(); sf.Dispose();
 		}
 
 
