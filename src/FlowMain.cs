@@ -475,10 +475,11 @@ namespace Flow
 
 		private void OpenFrom(string fname)
 		{
+			XmlTextReader xin = null;
 			try 
 			{
 				// Open the file
-				XmlTextReader xin = new XmlTextReader(fname);
+				xin = new XmlTextReader(fname);
 				// With no resolver, the reader does not fetch external resources named in the
 				// file.
 				xin.XmlResolver = null;
@@ -567,6 +568,11 @@ namespace Flow
 			{
 				MessageBox.Show(this, ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return;
+			}
+			finally
+			{
+				// A refused or declined file is closed too, so it is not left locked.
+				if (xin != null) xin.Close();
 			}
 		}
 
