@@ -5,12 +5,12 @@ namespace Flow
 {
 	public class ClickButton : ToolBarButton
 	{
-		private EventHandler r;
-		public event EventHandler Click { add { r+=value; } remove { r-=value; } }
+		private EventHandler click;
+		public event EventHandler Click { add { click+=value; } remove { click-=value; } }
 
 		/// <summary>
-		/// Needs at least one Click subscriber, otherwise r is null here.
+		/// Needs at least one Click subscriber, otherwise click is null here.
 		/// </summary>
-		public void Handle() { r(this, EventArgs.Empty); }
+		public void Handle() { click(this, EventArgs.Empty); }
 	}
 }
