@@ -195,9 +195,9 @@ namespace Flow
 		private Token GetOpToken()
 		{
 			int oldpos = this.pos;
-			// next is true when the operator is the last character, so the two-character checks
+			// last is true when the operator is the last character, so the two-character checks
 			// below never read past the end.
-			bool next = (pos == source.Length - 1);
+			bool last = (pos == source.Length - 1);
 
 			switch (source[this.pos])
 			{
@@ -229,7 +229,7 @@ namespace Flow
 
 			case '<': // <, <=
 				pos++;
-				if (next || source[pos] != '=')
+				if (last || source[pos] != '=')
 				{
 					return new OpTok(OpType.lt, oldpos, 1);
 				}
@@ -240,7 +240,7 @@ namespace Flow
 				}
 			case '>': // >, >=
 				pos++;
-				if (next || source[pos] != '=')
+				if (last || source[pos] != '=')
 				{
 					return new OpTok(OpType.gt, oldpos, 1);
 				}
@@ -252,7 +252,7 @@ namespace Flow
 			// '=' and '==' both mean equality.
 			case '=': // =, ==
 				pos++;
-				if (next || source[pos] != '=')
+				if (last || source[pos] != '=')
 				{
 					return new OpTok(OpType.eq, oldpos, 1);
 				}
@@ -263,7 +263,7 @@ namespace Flow
 				}
 			case '!': // !, !=
 				pos++;
-				if (next || source[pos] != '=')
+				if (last || source[pos] != '=')
 				{
 					return new OpTok(OpType.not, oldpos, 1);
 				}
@@ -276,7 +276,7 @@ namespace Flow
 			// the position after it.
 			case '&': // & (&&)
 				pos++;
-				if (next || source[pos] != '&')
+				if (last || source[pos] != '&')
 				{
 					goto default;
 				}
@@ -287,7 +287,7 @@ namespace Flow
 				}
 			case '|': // | (||)
 				pos++;
-				if (next || source[pos] != '|')
+				if (last || source[pos] != '|')
 				{
 					goto default;
 				}
