@@ -244,28 +244,27 @@ namespace Flow
             // The parent's layout is suspended so the size changes here do not trigger a parent
             // relayout part-way through.
             Parent.SuspendLayout();
-            int width = 0, center = 0, ch_width = 0;
+            int height = 0, center = 0, ch_width = 0;
             FlowStatement child;
             foreach (Control ctrl in Controls)
                 if ((child = ctrl as FlowStatement) != null)
                 {
                     center = Math.Max(child.Center, center);
                     ch_width = Math.Max(child.Width - child.Center, ch_width);
-                    // This accumulates the total height, despite the variable name.
-                    width += child.Height;
+                    height += child.Height;
                 }
             Center = center;
             Width = center + ch_width;
-            Height = width;
+            Height = height;
             // Second pass: each child is offset so its own center lines up with the sequence
             // center, and children are placed one after another down the column.
-            width = 0;
+            height = 0;
             foreach (Control ctrl in Controls)
                 if ((child = ctrl as FlowStatement) != null)
                 {
                     child.Left = Center - child.Center;
-                    child.Top = width;
-                    width += child.Height;
+                    child.Top = height;
+                    height += child.Height;
                 }
             Parent.ResumeLayout();
         }
