@@ -76,34 +76,34 @@ namespace Flow {
 		}
 		public void Reposition(VarItem pos) {
 			string[] o = new string[Controls.Count];
-			// Moves the dragged row to index 0 so that the first loop walks the others; it is then
+			// Moves the dragged row to the end so that the first loop walks the others; it is then
 			// placed at the first slot whose midpoint is below its top, or last if there is none.
 			pos.SendToBack();
-			int i = AutoScrollPosition.Y;
+			int y = AutoScrollPosition.Y;
 			int j;
 			VarItem c;
 			for (j = 0; j < Controls.Count - 1; j++) {
 				c = (VarItem)Controls[j];
 				// Example: slots 20px high from 0: a top of 25 is past the first midpoint at 10
 				// but not the second at 30, so the row lands in slot 1.
-				if (pos.Top < i + c.Height / 2) {
+				if (pos.Top < y + c.Height / 2) {
 					Controls.SetChildIndex(pos, j);
-					pos.Top = i;
-					i += pos.Height;
+					pos.Top = y;
+					y += pos.Height;
 					pos.TabIndex = j;
 					o[j] = pos.Variable.Name;
 					j++;
 					break;
 				}
-				c.Top = i;
-				i += c.Height;
+				c.Top = y;
+				y += c.Height;
 				c.TabIndex = j;
 				o[j] = c.Variable.Name;
 			}
 			for (; j < Controls.Count; j++) {
 				c = (VarItem)Controls[j];
-				c.Top = i;
-				i += c.Height;
+				c.Top = y;
+				y += c.Height;
 				c.TabIndex = j;
 				o[j] = c.Variable.Name;
 			}
