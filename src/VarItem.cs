@@ -76,12 +76,11 @@ namespace Flow {
 				return;
 			}
 			VarList l = (VarList)Parent;
-			int a = l.XWidth;
 			l.SuspendLayout();
 			// Row height is both boxes plus one Pad above and one below; the text starts past the
 			// swatch, which is XWidth wide at x = Pad.
 			Height = tbName.Height + tbValue.Height + 2 * FlowMain.Pad;
-			tbName.Left = 2 * FlowMain.Pad + a;
+			tbName.Left = 2 * FlowMain.Pad + l.XWidth;
 			tbName.Top = FlowMain.Pad;
 			tbName.Width = Width - tbName.Left - 2 * FlowMain.Pad;
 			tbValue.Left = tbName.Left;
@@ -103,14 +102,14 @@ namespace Flow {
 				int eY = sY + parent.AutoScrollMinSize.Height;
 				// Follows the mouse by the distance from where the press began, kept between the
 				// top and bottom of the scrollable area.
-				int i = Top + e.Y - dragfrom;
-				if (i + Height > eY) {
-					i = eY - Height;
+				int top = Top + e.Y - dragfrom;
+				if (top + Height > eY) {
+					top = eY - Height;
 				}
-				if (i < sY) {
-					i = sY;
+				if (top < sY) {
+					top = sY;
 				}
-				Top = i;
+				Top = top;
 			}
 		}
 		protected override void OnMouseUp(System.Windows.Forms.MouseEventArgs e) {
