@@ -9,7 +9,7 @@ namespace Flow
 	public class CapStatement : FlowStatement
 	{
 		private Cap cap;
-		private Arrow a;
+		private Arrow arrow;
 
 		/// <summary>
 		/// Creates a new cap statement
@@ -25,17 +25,17 @@ namespace Flow
 			if (type == Cap.CapType.Start)
 			{
 				Controls.Add(cap);
-				a = new Arrow();
-				Controls.Add(a);
-				exit = a;
+				arrow = new Arrow();
+				Controls.Add(arrow);
+				exit = arrow;
 			}
 			else
 			{
-				a = new Arrow();
-				a.Point = true;
-				Controls.Add(a);
+				arrow = new Arrow();
+				arrow.Point = true;
+				Controls.Add(arrow);
 				Controls.Add(cap);
-				entrance = a;
+				entrance = arrow;
 			}
 
 			ResumeLayout();
