@@ -792,13 +792,11 @@ namespace Flow
 			{
 				if (fc is Command)
 				{
-					Command cmd = (Command)fc;
-					cmd.Cut();
+					((Command)fc).Cut();
 				}
 				else if (fc is Test)
 				{
-					Test test = (Test)fc;
-					test.Cut();
+					((Test)fc).Cut();
 				}
 			}
 			else
@@ -822,13 +820,11 @@ namespace Flow
 			{
 				if (fc is Command)
 				{
-					Command cmd = (Command)fc;
-					cmd.Copy();
+					((Command)fc).Copy();
 				}
 				else if (fc is Test)
 				{
-					Test test = (Test)fc;
-					test.Copy();
+					((Test)fc).Copy();
 				}
 			}
 			else
@@ -1179,18 +1175,13 @@ namespace Flow
 		/// </summary>
 		private void ClearText(object sender, EventArgs e)
 		{
-			Command cmd;
-			Test test;
-
 			if (sender is Command)
 			{
-				cmd = (Command)sender;
-				cmd.Statement = null;
+				((Command)sender).Statement = null;
 			}
 			else if (sender is Test)
 			{
-				test = (Test)sender;
-				test.TestExpr = null;
+				((Test)sender).TestExpr = null;
 			}
 		}
 
