@@ -328,7 +328,7 @@ namespace Flow
 				Point[] pg = null;
 				// The head points the way the last segment travels: the end direction, or the main
 				// direction when there is no end bend.
-				switch ((end == Direction.None ? main : end))
+				switch (end == Direction.None ? main : end)
 				{
 					case Direction.Down:
 						// Tip at the final point, with its base Pad back and Pad to each side. A
